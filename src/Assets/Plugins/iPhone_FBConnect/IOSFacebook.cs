@@ -1,0 +1,16 @@
+using UnityEngine;
+using FB.MiniJSON;
+
+namespace Facebook
+{
+    public class IOSFacebookLoader : FB.CompiledFacebookLoader
+    {
+        protected override IFacebook fb
+        {
+            get
+            {
+                return FBComponentFactory.GetComponent<IOSFacebook>(IfNotExist.AddNew);
+            }
+        }
+    }
+}

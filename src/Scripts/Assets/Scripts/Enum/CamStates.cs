@@ -1,0 +1,12 @@
+public enum CamStates
+{
+	inRace,
+	inPause,
+	raceFinished,
+	inMenu,
+	inGrid,
+	inCompLogo,
+	inGameLogo,
+	inGridAnimation,
+	inLevelEditor
+}

@@ -1,0 +1,8 @@
+public enum TransitionAnimState
+{
+	doorOpening,
+	doorOpened,
+	kartsOutsideGarage,
+	gridAnimation,
+	readyToRace
+}
