@@ -12,11 +12,11 @@ public class HS_GarageDoor : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		//State machine called to ensure only one animation per run!
-		if(MainMenu.transitionState != TransitionAnimState.startUp)
+		if(MainMenu.transitionState != TransitionAnimState.doorOpening)
 			return;
 		
 		//state is referenced from another script
-		if(MainMenu.transitionState == TransitionAnimState.startUp)
+		if(MainMenu.transitionState == TransitionAnimState.doorOpening)
 		{
 			transform.position = new Vector3(transform.position.x, transform.position.y + (openSpeed*Time.deltaTime), transform.position.z);
 			if(GetComponent<AudioSource>().isPlaying == false)
@@ -25,7 +25,7 @@ public class HS_GarageDoor : MonoBehaviour {
 			}
 		}
 		
-		if(transform.position.y >= maxVertPosition && MainMenu.transitionState == TransitionAnimState.startUp)
+		if(transform.position.y >= maxVertPosition && MainMenu.transitionState == TransitionAnimState.doorOpening)
 		{
 			transform.position = new Vector3(transform.position.x, maxVertPosition, transform.position.z);
 			MainMenu.transitionState = TransitionAnimState.doorOpened;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using FB.MiniJSON;
+using Facebook.MiniJSON;
 
 namespace Facebook
 {
