@@ -155,7 +155,7 @@ public static class KartScene
 			map.tile[i].renderer.meshSize = new Vector3(Race.TILE_SIZE_X, 1, Race.TILE_SIZE_Y);
 		}
 		Visual("EditorTileSelected");
-		new GameObject("EditorTileText").AddComponent<TextMesh>();
+		Visual("EditorTileText").AddComponent<TextMesh>();
 		new GameObject("EditorTileCamera").AddComponent<Camera>().enabled = false;
 
 		GameObject door = Visual("GarageDoor");
@@ -225,7 +225,7 @@ public static class KartScene
 		up.isUpArrow = down.isDownArrow = true;
 		menu.menuUpArrrow = up.gameObject;
 		menu.menuDownArrrow = down.gameObject;
-		menu.scrollingTxt = new GameObject("ScrollingText").AddComponent<TextMesh>();
+		menu.scrollingTxt = Visual("ScrollingText").AddComponent<TextMesh>();
 	}
 
 	static HS_MouseOver Arrow(string name, GameObject menu)

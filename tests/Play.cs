@@ -1,9 +1,12 @@
 // Starts the game afresh in this process, as a new run of the example does, and plays it with the
 // example's commands. Tests run one at a time: the game keeps its state in statics.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -21,17 +24,40 @@ static class Play
 		throw new DirectoryNotFoundException("src/Assets/Resources");
 	}
 
-	// Every static of the engine stand-in, the SDK stand-in, the game and the example back to its first value.
-	static void ResetStatics()
+	static readonly List<(FieldInfo field, object value)> firstValues = new List<(FieldInfo, object)>();
+
+	// Takes the first value of every static of the engine stand-in, the SDK stand-in, the game and the example,
+	// before any test runs.
+	[ModuleInitializer]
+	internal static void TakeFirstValues()
 	{
 		foreach (Assembly assembly in new[] { typeof(Engine).Assembly, typeof(FB).Assembly, typeof(MainMenu).Assembly, typeof(GameHost).Assembly })
 			foreach (Type type in assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition && !t.Name.StartsWith("<")))
 			{
+				RuntimeHelpers.RunClassConstructor(type.TypeHandle);
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					if (!f.IsLiteral && !f.IsInitOnly)
-						f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-				type.TypeInitializer?.Invoke(null, null);
+						firstValues.Add((f, Copy(f.GetValue(null))));
 			}
+	}
+
+	// Arrays and (empty) collections are copied, so that the first values stay as they were.
+	static object Copy(object value)
+	{
+		if (value is Array array)
+		{
+			Array copy = (Array)array.Clone();
+			for (int i = 0; i < copy.Length; i++)
+				copy.SetValue(Copy(copy.GetValue(i)), i);
+			return copy;
+		}
+		return value is ICollection collection && collection.Count == 0 ? Activator.CreateInstance(value.GetType()) : value;
+	}
+
+	static void ResetStatics()
+	{
+		foreach ((FieldInfo field, object value) in firstValues)
+			field.SetValue(null, Copy(value));
 	}
 
 	// A new run of the game, with the saved preferences of the given file (a new one when null), in the given folder.

@@ -129,7 +129,7 @@ public class MainMenu : MonoBehaviour {
 		trackNames = new string[7]; //temporal, should be totalTrackQty
 		
 		//Selectable options array init
-		selectableOpt = new bool[60];	
+		selectableOpt = new bool[100];	
 		
 		//Challenge mode results array init
 		if (challengeResult == null){			
