@@ -104,7 +104,7 @@ public static class KartScene
 
 		Race race = new GameObject("Race").AddComponent<Race>();
 		race.plCar = player;
-		race.gridOffset = new Vector3(16, 0, -16);
+		race.gridOffset = new Vector3(16.5f, 0, -16);
 		race.bottomOffset = 10;
 		race.upperOffset = -10;
 		race.leftOffset = 10;
