@@ -127,6 +127,7 @@ namespace UnityEngine
 				cam.velocity = (cam.transform.position - cam.lastPosition) / Time.deltaTime;
 				cam.lastPosition = cam.transform.position;
 			}
+			WWW.WaitFrame();
 			time += Time.deltaTime;
 			frameCount++;
 			lastKeys.Clear();

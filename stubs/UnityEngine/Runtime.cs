@@ -133,11 +133,21 @@ namespace UnityEngine
 	public class WWW
 	{
 		static HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+		static List<Task> inFlight = new List<Task>();
 		readonly Task<(string text, string error)> download;
 
 		public WWW(string url)
 		{
 			download = Get(Redirect(new Uri(url)));
+			inFlight.Add(download);
+		}
+
+		// Frames take no time here; while a download is in flight a frame lasts its deltaTime, as on a device.
+		internal static void WaitFrame()
+		{
+			inFlight.RemoveAll(d => d.IsCompleted);
+			if (inFlight.Count > 0)
+				Task.WaitAny(inFlight.ToArray(), TimeSpan.FromSeconds(Time.deltaTime));
 		}
 
 		public bool isDone => download.IsCompleted;
