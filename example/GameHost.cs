@@ -35,8 +35,11 @@ public static class GameHost
 					break;
 				case "wheel":
 					Engine.scrollWheel = float.Parse(word[1]);
-					Hold(word.Length > 2 ? word[2] : "", 1);
+					Engine.keys.UnionWith(Keys(word.Length > 2 ? word[2] : ""));
+					Step(1);
 					Engine.scrollWheel = 0;
+					Engine.keys.Clear();
+					Step(1);
 					break;
 				case "touch": Touch(float.Parse(word[1]), float.Parse(word[2]), int.Parse(word[3])); break;
 				case "screen": break;
@@ -57,9 +60,11 @@ public static class GameHost
 	}
 
 	// Keys as Unity's KeyCode names, several held together with '+': LeftShift+C.
+	static KeyCode[] Keys(string keys) => keys.Split('+', StringSplitOptions.RemoveEmptyEntries).Select(k => Enum.Parse<KeyCode>(k, true)).ToArray();
+
 	static void Hold(string keys, int frames)
 	{
-		Engine.keys.UnionWith(keys.Split('+', StringSplitOptions.RemoveEmptyEntries).Select(k => Enum.Parse<KeyCode>(k, true)));
+		Engine.keys.UnionWith(Keys(keys));
 		Step(frames);
 		Engine.keys.Clear();
 		Step(1);

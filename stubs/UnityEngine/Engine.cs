@@ -181,14 +181,14 @@ namespace UnityEngine
 				return;
 			if (c is MonoBehaviour b) behaviours.Add(b);
 			if (c is Camera cam) { cameras.Add(cam); cam.lastPosition = go.transform.position; }
-			if (c is BoxCollider box) { boxColliders.Add(box); box.FitToMesh(); }
+			if (c is BoxCollider box) { boxColliders.Add(box); box.FitToMesh(); Physics.CollidersChanged(); }
 		}
 
 		static void Detach(Component c)
 		{
 			if (c is MonoBehaviour b) behaviours.Remove(b);
 			if (c is Camera cam) cameras.Remove(cam);
-			if (c is BoxCollider box) boxColliders.Remove(box);
+			if (c is BoxCollider box) { boxColliders.Remove(box); Physics.CollidersChanged(); }
 		}
 
 		static void Remove(GameObject go)

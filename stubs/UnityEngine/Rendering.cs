@@ -111,22 +111,21 @@ namespace UnityEngine
 		internal float Intersect(Vector3 origin, Vector3 direction)
 		{
 			Vector3 centre = transform.position, scale = transform.localScale;
-			float[] o = { origin.x, origin.y, origin.z }, d = { direction.x, direction.y, direction.z };
-			float[] c = { centre.x, centre.y, centre.z }, h = { size.x * scale.x / 2, size.y * scale.y / 2, size.z * scale.z / 2 };
 			float near = 0, far = float.MaxValue;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Math.Abs(d[i]) < 1e-9f)
-				{
-					if (Math.Abs(o[i] - c[i]) > Math.Abs(h[i]))
-						return -1;
-					continue;
-				}
-				float t1 = (c[i] - h[i] - o[i]) / d[i], t2 = (c[i] + h[i] - o[i]) / d[i];
-				near = Math.Max(near, Math.Min(t1, t2));
-				far = Math.Min(far, Math.Max(t1, t2));
-			}
-			return near <= far ? near : -1;
+			return Slab(origin.x, direction.x, centre.x, size.x * scale.x / 2, ref near, ref far)
+				&& Slab(origin.y, direction.y, centre.y, size.y * scale.y / 2, ref near, ref far)
+				&& Slab(origin.z, direction.z, centre.z, size.z * scale.z / 2, ref near, ref far) ? near : -1;
+		}
+
+		static bool Slab(float origin, float direction, float centre, float half, ref float near, ref float far)
+		{
+			half = Math.Abs(half);
+			if (Math.Abs(direction) < 1e-9f)
+				return Math.Abs(origin - centre) <= half;
+			float t1 = (centre - half - origin) / direction, t2 = (centre + half - origin) / direction;
+			near = Math.Max(near, Math.Min(t1, t2));
+			far = Math.Min(far, Math.Max(t1, t2));
+			return near <= far;
 		}
 	}
 
@@ -139,19 +138,59 @@ namespace UnityEngine
 
 	public static class Physics
 	{
+		const float Cell = 64;
+		// The box colliders by the cells of the ground plane they cover, made again each frame and when colliders come or go.
+		static Dictionary<(int, int), List<BoxCollider>> cells;
+		static int cellsFrame;
+
+		internal static void CollidersChanged() => cells = null;
+
+		static (int, int) CellOf(float x, float z) => ((int)Math.Floor(x / Cell), (int)Math.Floor(z / Cell));
+
+		static IEnumerable<(int, int)> CellsBetween(float x1, float z1, float x2, float z2)
+		{
+			var (a, b) = CellOf(Math.Min(x1, x2), Math.Min(z1, z2));
+			var (c, d) = CellOf(Math.Max(x1, x2), Math.Max(z1, z2));
+			for (int i = a; i <= c; i++)
+				for (int k = b; k <= d; k++)
+					yield return (i, k);
+		}
+
+		static void FillCells()
+		{
+			cells = new Dictionary<(int, int), List<BoxCollider>>();
+			cellsFrame = Engine.frameCount;
+			foreach (BoxCollider box in Engine.boxColliders)
+			{
+				Vector3 p = box.transform.position, s = box.transform.localScale;
+				float hx = Math.Abs(box.size.x * s.x / 2), hz = Math.Abs(box.size.z * s.z / 2);
+				foreach (var cell in CellsBetween(p.x - hx, p.z - hz, p.x + hx, p.z + hz))
+				{
+					if (!cells.TryGetValue(cell, out var list))
+						cells[cell] = list = new List<BoxCollider>();
+					list.Add(box);
+				}
+			}
+		}
+
 		// The nearest enabled box collider on the mask's layers that the ray meets within maxDistance.
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
+			if (cells == null || cellsFrame != Engine.frameCount)
+				FillCells();
 			hitInfo = default;
-			float length = direction.magnitude;
-			foreach (BoxCollider box in Engine.boxColliders)
-			{
-				if (!box.enabled || (layerMask & (1 << box.gameObject.layer)) == 0)
-					continue;
-				float t = box.Intersect(origin, direction / length);
-				if (t >= 0 && t <= maxDistance && (hitInfo.collider == null || t < hitInfo.distance))
-					hitInfo = new RaycastHit { collider = box, distance = t };
-			}
+			direction = direction / direction.magnitude;
+			Vector3 end = origin + direction * maxDistance;
+			foreach (var cell in CellsBetween(origin.x, origin.z, end.x, end.z))
+				if (cells.TryGetValue(cell, out var boxes))
+					foreach (BoxCollider box in boxes)
+					{
+						if (!box.enabled || (layerMask & (1 << box.gameObject.layer)) == 0)
+							continue;
+						float t = box.Intersect(origin, direction);
+						if (t >= 0 && t <= maxDistance && (hitInfo.collider == null || t < hitInfo.distance))
+							hitInfo = new RaycastHit { collider = box, distance = t };
+					}
 			return hitInfo.collider != null;
 		}
 	}
