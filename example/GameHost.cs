@@ -90,10 +90,12 @@ public static class GameHost
 		Engine.touches.Clear();
 	}
 
-	// Every enabled TextMesh and GUIText with text, then the GUI.Label texts of the last frame.
+	// The scene, frame and what the camera looks at, then every enabled TextMesh and GUIText with text,
+	// then the GUI.Label texts of the last frame.
 	public static string Screen()
 	{
-		var screen = new StringBuilder("[" + Engine.sceneName + ", frame " + Engine.frameCount + "]\n");
+		string view = Camera.main?.GetComponent<MainCamera>() != null ? ", camera " + MainCamera.camState : "";
+		var screen = new StringBuilder("[" + Engine.sceneName + ", frame " + Engine.frameCount + view + "]\n");
 		foreach (GameObject go in Engine.sceneObjects)
 		{
 			TextMesh mesh = go.GetComponent<TextMesh>();
