@@ -75,6 +75,8 @@ public class MenuJobs
 	{
 		Play.ToMenu();
 		Assert.True(MainMenu.freeVersion);
+		Assert.Equal("font1ST (Instance)", GameObject.Find("MenuText2").renderer.material.name);
+		Assert.Equal("font1Menu (Instance)", GameObject.Find("MenuText1").renderer.material.name);
 		Assert.True(Plays(3, "click MenuText2", "wait 4"));
 		Assert.Contains("Title: MAIN MENU", Play.Run("press Return"));
 	}

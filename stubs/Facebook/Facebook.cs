@@ -22,7 +22,7 @@ namespace Facebook
 
 	public enum HttpMethod { GET }
 
-	public enum IfNotExist { AddNew, ReturnNull }
+	public enum IfNotExist { AddNew }
 
 	public static class FBComponentFactory
 	{
@@ -30,10 +30,7 @@ namespace Facebook
 		public static T GetComponent<T>(IfNotExist ifNotExist) where T : MonoBehaviour, new()
 		{
 			GameObject holder = GameObject.Find("UnityFacebookSDKPlugin") ?? new GameObject("UnityFacebookSDKPlugin");
-			T component = holder.GetComponent<T>();
-			if (component == null && ifNotExist == IfNotExist.AddNew)
-				component = holder.AddComponent<T>();
-			return component;
+			return holder.GetComponent<T>() ?? holder.AddComponent<T>();
 		}
 	}
 

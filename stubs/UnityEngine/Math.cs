@@ -44,8 +44,6 @@ namespace UnityEngine
 			double theta = Math.Acos(dot) * t;
 			return (na * (float)Math.Cos(theta) + ortho * (float)Math.Sin(theta)) * (ma + (mb - ma) * t);
 		}
-
-		public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
 	}
 
 	public struct Quaternion

@@ -63,7 +63,7 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		public Vector3[] positions = new Vector3[2];
+		Vector3[] positions = new Vector3[2];
 		public void SetPosition(int index, Vector3 position) => positions[index] = position;
 	}
 

@@ -61,7 +61,6 @@ namespace UnityEngine
 	{
 		public AnimationClip clip;
 		[NonSerialized] readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-		[NonSerialized] public bool isPlaying;
 
 		public AnimationState this[string name]
 		{
@@ -73,7 +72,8 @@ namespace UnityEngine
 			}
 		}
 
-		public void Play() => isPlaying = true;
+		// Nothing is animated: the scripts pose the model through the states' time.
+		public void Play() { }
 	}
 
 	// Kept in a file: the setting KART_PLAYERPREFS, else PlayerPrefs.txt in the user's application data.
