@@ -90,14 +90,23 @@ public static class GameHost
 		Engine.touches.Clear();
 	}
 
-	// The scene, frame and what the camera looks at, then every enabled TextMesh and GUIText with text,
-	// then the GUI.Label texts of the last frame.
+	// The scene, frame and what the camera looks at, the player's kart while a race is on, then every
+	// enabled TextMesh and GUIText with text and every shown touch button, then the GUI.Label texts of the last frame.
 	public static string Screen()
 	{
 		string view = Camera.main?.GetComponent<MainCamera>() != null ? ", camera " + MainCamera.camState : "";
 		var screen = new StringBuilder("[" + Engine.sceneName + ", frame " + Engine.frameCount + view + "]\n");
+		Car kart = Race.inMenu ? null : GameObject.Find("Kart")?.GetComponent<Car>();
+		if (kart != null)
+			screen.Append("Kart: x " + kart.carX + ", z " + kart.carZ + ", angle " + kart.getAngle() + ", speed " + kart.getSpeed() + "\n");
 		foreach (GameObject go in Engine.sceneObjects)
 		{
+			GUITexture button = go.GetComponent<GUITexture>();
+			if (button != null && button.enabled && go.GetComponent<HS_PressedButton>() != null)
+			{
+				Rect inset = button.pixelInset;
+				screen.Append(go.name + ": button x " + inset.x + ", y " + inset.y + ", width " + inset.width + ", height " + inset.height + "\n");
+			}
 			TextMesh mesh = go.GetComponent<TextMesh>();
 			GUIText gui = go.GetComponent<GUIText>();
 			string text = mesh != null && (go.renderer == null || go.renderer.enabled) ? mesh.text : gui != null && gui.enabled ? gui.text : "";

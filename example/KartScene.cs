@@ -54,7 +54,13 @@ public static class KartScene
 
 	static GUIText Text(string name) => new GameObject(name).AddComponent<GUIText>();
 
-	static GUITexture Icon(string name) => Button(name, new Rect(0, 0, 32, 32));
+	// The HUD's icons: drawn like the buttons, but nothing presses them.
+	static GUITexture Icon(string name)
+	{
+		GUITexture texture = new GameObject(name).AddComponent<GUITexture>();
+		texture.pixelInset = new Rect(0, 0, 32, 32);
+		return texture;
+	}
 
 	// A kart: Car on the root, child 0 with the body and tires (renderers) and the steering animation.
 	static GameObject Kart(string name)
