@@ -42,25 +42,25 @@ public static class KartScene
 		return sounds;
 	}
 
-	static GUITexture Button(string name, Rect inset)
+	// The HUD's icons: drawn like the buttons, but nothing presses them.
+	static GUITexture Icon(string name, Rect inset)
 	{
-		GameObject go = new GameObject(name);
-		GUITexture texture = go.AddComponent<GUITexture>();
+		GUITexture texture = new GameObject(name).AddComponent<GUITexture>();
 		texture.pixelInset = inset;
 		texture.texture = new Texture { name = name };
-		go.AddComponent<HS_PressedButton>().pressedTex = new Texture { name = name + "Pressed" };
+		return texture;
+	}
+
+	static GUITexture Icon(string name) => Icon(name, new Rect(0, 0, 32, 32));
+
+	static GUITexture Button(string name, Rect inset)
+	{
+		GUITexture texture = Icon(name, inset);
+		texture.gameObject.AddComponent<HS_PressedButton>().pressedTex = new Texture { name = name + "Pressed" };
 		return texture;
 	}
 
 	static GUIText Text(string name) => new GameObject(name).AddComponent<GUIText>();
-
-	// The HUD's icons: drawn like the buttons, but nothing presses them.
-	static GUITexture Icon(string name)
-	{
-		GUITexture texture = new GameObject(name).AddComponent<GUITexture>();
-		texture.pixelInset = new Rect(0, 0, 32, 32);
-		return texture;
-	}
 
 	// A kart: Car on the root, child 0 with the body and tires (renderers) and the steering animation.
 	static GameObject Kart(string name)
