@@ -10,7 +10,7 @@ using Xunit;
 
 public class LeaderboardJobs : IDisposable
 {
-	readonly LeaderboardServer server;
+	LeaderboardServer server;
 	readonly string url;
 
 	public LeaderboardJobs()
@@ -91,6 +91,7 @@ public class LeaderboardJobs : IDisposable
 		PlayerPrefs.SetInt("challengeProgression[0][1]", -1);
 		PlayerPrefs.SetInt("bestLap[0][0][0]", 3);
 		PlayerPrefs.SetInt("bestLap[1][0][0]", 31);
+		PlayerPrefs.SetInt("bestLap[1][1][0]", 40);
 		Assert.Contains("MenuText4: Submit best: 0'31\"3", SignIn(prefs));
 		Play.Run("click MenuText4", "wait 4");
 		UntilScreen("MenuText3: Sent OK!");
@@ -99,6 +100,11 @@ public class LeaderboardJobs : IDisposable
 		Sound(3).Stop();
 		Play.Run("click MenuText4", "wait 4");
 		Assert.True(Sound(3).isPlaying);
+
+		// The A class best lap of the same track is still to be sent.
+		Assert.Contains("MenuText4: Submit best: 0'40\"0", Play.Run("click ArrowR1", "wait 4"));
+		Play.Run("click MenuText4", "wait 4");
+		UntilScreen("MenuText3: Sent OK!");
 	}
 
 	[Fact]
@@ -129,7 +135,19 @@ public class LeaderboardJobs : IDisposable
 	{
 		SignIn();
 		server.Stop();
-		Play.Run("click ArrowR3", "wait 4", "click MenuText5");
+		Play.Run("click MenuText5");
+		UntilScreen("MenuText3: Facebook unreachable");
+
+		// Once the server is back, opening the leaderboards again asks for the friend list again.
+		server = new LeaderboardServer(new Uri(url).Port, "test-key");
+		server.Start();
+		Play.Run("click MenuText6", "wait 4", "click MenuText3", "wait 4", "click MenuText5");
+		UntilScreen("Title: LEADERBOARDS");
+		Play.Run("click MenuText5");
+		UntilScreen("Title: SEE TIMES");
+
+		server.Stop();
+		Play.Run("click MenuText6", "wait 4", "click ArrowR3", "wait 4", "click MenuText5");
 		UntilScreen("MenuText3: No connection, try later");
 	}
 }

@@ -1048,8 +1048,8 @@ public class Race : MonoBehaviour {
 						PlayerPrefs.SetInt("bestLap[1]["+carType+"]["+trackSelected+"]",bestTime[1]);
 						PlayerPrefs.SetInt("bestLap[2]["+carType+"]["+trackSelected+"]",bestTime[2]);
 						newRecord=true;
-						MainMenu.bestLapSent[trackSelected]=false;
-						PlayerPrefs.SetInt("bestLapSent["+trackSelected+"]",System.Convert.ToInt32(MainMenu.bestLapSent[trackSelected]));
+						MainMenu.bestLapSent[carType][trackSelected]=false;
+						PlayerPrefs.SetInt("bestLapSent["+carType+"]["+trackSelected+"]",System.Convert.ToInt32(MainMenu.bestLapSent[carType][trackSelected]));
 						}
 
 						if(recordThisLap && mode == 3){

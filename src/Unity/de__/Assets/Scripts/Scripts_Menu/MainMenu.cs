@@ -30,7 +30,7 @@ public class MainMenu : MonoBehaviour {
 	
 	public static sbyte[][][] challengeResult; //number of race won at Challenge mode
 	public static sbyte[][][] bestLap; //best lap time (TIME RACE mode) per track, class and league
-	public static bool[] bestLapSent; //flag to keep track of which bestLap the player has already send
+	public static bool[][] bestLapSent; //flag to keep track of which bestLap the player has already send, per kart class and track
 	public static sbyte[][] challengeProgression; //keeps track on which track is next to play on Challenge mode, for each league and kart class
 	public static sbyte[][] leagueList; //every row is a league where every int is a different track
 	
@@ -163,7 +163,10 @@ public class MainMenu : MonoBehaviour {
 		
 		//Time Trial best lap DB submission array init
 		if (bestLapSent == null){
-			bestLapSent = new bool[trackNames.Length];
+			bestLapSent = new bool[2][];//kart classes
+			for(int a = 0; a < bestLapSent.Length; a++){
+				bestLapSent[a] = new bool[trackNames.Length];
+			}
 		}
 		
 		
@@ -284,7 +287,9 @@ public class MainMenu : MonoBehaviour {
 			}
 			
 			for(int a = 0; a < bestLapSent.Length; a++){
-				bestLapSent[a] = System.Convert.ToBoolean(PlayerPrefs.GetInt("bestLapSent["+a+"]"));
+				for(int b = 0; b < bestLapSent[a].Length; b++){
+					bestLapSent[a][b] = System.Convert.ToBoolean(PlayerPrefs.GetInt("bestLapSent["+a+"]["+b+"]"));
+				}
 			}
 			
 			if (PlayerPrefs.GetString("soundOn") == "f"){
@@ -741,6 +746,7 @@ public class MainMenu : MonoBehaviour {
 						keyHold = true;
 						DBGetStart = false;
 						DBGetDone = false;
+						wwwFBFriendsInit = false;//ask Facebook for the friend list again
 						
 						trackSelected = leagueList[leagueSelected][trackInsideLeague];//saves current track selection for further use
 						leaderBoardStartIndex = 0;//first position of a limited LeaderBoard name list
@@ -750,7 +756,7 @@ public class MainMenu : MonoBehaviour {
 						errorID = 0;
 						break;
 					case 61 : //submit best time button
-						if ((bestLap[0][carType][trackSelected] == 0 && bestLap[1][carType][trackSelected] == 0 && bestLap[2][carType][trackSelected] == 0) || bestLapSent[leagueList[leagueSelected][trackInsideLeague]] == true){
+						if ((bestLap[0][carType][trackSelected] == 0 && bestLap[1][carType][trackSelected] == 0 && bestLap[2][carType][trackSelected] == 0) || bestLapSent[carType][leagueList[leagueSelected][trackInsideLeague]] == true){
 							menuSounds[3].Play ();//no time recorded or already sent
 						}else{
 							keyHold = true;
@@ -1510,7 +1516,7 @@ public class MainMenu : MonoBehaviour {
 					if(bestLap[0][carType][trackSelected] == 0 && bestLap[1][carType][trackSelected] == 0 && bestLap[2][carType][trackSelected] == 0){
 						sb = sb.Insert(0,"#");
 						sb+="No time!#";
-					}else if (bestLapSent[trackSelected] == false){
+					}else if (bestLapSent[carType][trackSelected] == false){
 						sb+=bestLap[2][carType][trackSelected]+"'"+bestLap[1][carType][trackSelected]+"\""+bestLap[0][carType][trackSelected];
 					}else{
 						sb = sb.Insert(0,"#");
@@ -1527,8 +1533,8 @@ public class MainMenu : MonoBehaviour {
 						
 					if (DBSendDone){
 						sb = "Sent OK!";
-						bestLapSent[leagueList[leagueSelected][trackInsideLeague]] = true; //avoid further submissions for these sets
-						PlayerPrefs.SetInt("bestLapSent["+leagueList[leagueSelected][trackInsideLeague]+"]",System.Convert.ToInt32(bestLapSent[leagueList[leagueSelected][trackInsideLeague]])); //store in memory
+						bestLapSent[carType][leagueList[leagueSelected][trackInsideLeague]] = true; //avoid further submissions for these sets
+						PlayerPrefs.SetInt("bestLapSent["+carType+"]["+leagueList[leagueSelected][trackInsideLeague]+"]",System.Convert.ToInt32(bestLapSent[carType][leagueList[leagueSelected][trackInsideLeague]])); //store in memory
 					}
 					
 					if (errorID != 0){ //connection error will be detected inside DBPostScore function
