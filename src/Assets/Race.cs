@@ -277,8 +277,8 @@ public class Race : MonoBehaviour {
 		recordThisLap=newRecord=recordAttemptFailed=false;
 		
 		//this loads the map
-		GameObject mapo = GameObject.Find("Map");
-		mapo.GetComponentInChildren<Map>().Init();
+		GameObject map = GameObject.Find("Map");
+		map.GetComponentInChildren<Map>().Init();
 
 		if (Map.trackLoaded) {
 
@@ -1456,8 +1456,8 @@ public class Race : MonoBehaviour {
 
 			}
 
-						pos[0]+=((32*GameMath.cos(p))/1000);
-						pos[1]+=((32*GameMath.sin(p))/1000);
+						pos[0]+=((TILE_SIZE_X*GameMath.cos(p))/1000);
+						pos[1]+=((TILE_SIZE_Y*GameMath.sin(p))/1000);
 						realTimePositions[futurePlayerPos]++;
 
 				}
@@ -1466,7 +1466,7 @@ public class Race : MonoBehaviour {
 		//check op positions against the player's
 			for (var opPos =0;opPos < realTimePositions.Length-1;opPos++) {
 				if (realTimePositions[opPos] != -1) {
-					if (realTimePositions[opPos] <= realTimePositions[(opQuantity)]) {//op pos's less than player
+					if (realTimePositions[opPos] <= realTimePositions[opQuantity]) {//op pos's less than player
 							realTimePos++;
 					}
 				}
@@ -1632,18 +1632,17 @@ public class Race : MonoBehaviour {
 		);
 	StickButton.pixelInset=pos;
 
-	int redondo = (stickAngle);
-		if(redondo !=plAngle && touchedStick){
-			if(redondo - plAngle > 0 && redondo - plAngle <=180){//when crossing from 360 to 000
+		if(stickAngle !=plAngle && touchedStick){
+			if(stickAngle - plAngle > 0 && stickAngle - plAngle <=180){//when crossing from 360 to 000
 					keySteer=1;
 			}
-			if(redondo - plAngle > 180  && redondo - plAngle <=360){
+			if(stickAngle - plAngle > 180  && stickAngle - plAngle <=360){
 					keySteer=2;
 			}
-			if(redondo - plAngle >= -180 && redondo - plAngle < 0 ){
+			if(stickAngle - plAngle >= -180 && stickAngle - plAngle < 0 ){
 					keySteer=2;
 			}
-			if(redondo - plAngle< -180  && redondo - plAngle >=-360){
+			if(stickAngle - plAngle< -180  && stickAngle - plAngle >=-360){
 					keySteer=1;
 			}
 		}
@@ -1671,11 +1670,11 @@ public class Race : MonoBehaviour {
 
 
 	void PositionCarsNearGrid() {
-		var gridVar = 5;
+		var cellDistToGrid = 5;
 		for (var i1 = 0; i1 < opQuantity; i1++) {
-			opCar[i1].GetComponent<Car>().LocateNearGrid(i1, gridPos, gridOffset, gridVar);
+			opCar[i1].GetComponent<Car>().LocateNearGrid(i1, gridPos, gridOffset, cellDistToGrid);
 		}
-		plCar.GetComponent<Car>().LocateNearGrid(opQuantity, gridPos, gridOffset, gridVar);
+		plCar.GetComponent<Car>().LocateNearGrid(opQuantity, gridPos, gridOffset, cellDistToGrid);
 
 		MainMenu.transitionState = TransitionAnimState.gridAnimation;
 	}
@@ -1703,8 +1702,8 @@ public class Race : MonoBehaviour {
 
 		if (carsOnGrid == opQuantity+1) {
 			MainMenu.transitionState = TransitionAnimState.readyToRace;
-			GameObject garaZaOut = GameObject.Find("GarageDoor");
-			garaZaOut.transform.position = new Vector3(garaZaOut.transform.position.x, 0,garaZaOut.transform.position.z);
+			GameObject garageDoor = GameObject.Find("GarageDoor");
+			garageDoor.transform.position = new Vector3(garageDoor.transform.position.x, 0,garageDoor.transform.position.z);
 		}
 
 
@@ -1742,9 +1741,7 @@ public class Race : MonoBehaviour {
 
 	float newButtonHeight=aspectRatio*newButtonWidth;
 
-	float newButtonWidth2=newButtonWidth;
-
-	button.pixelInset=new Rect(button.pixelInset.x,button.pixelInset.y,newButtonHeight,newButtonWidth2);
+	button.pixelInset=new Rect(button.pixelInset.x,button.pixelInset.y,newButtonHeight,newButtonWidth);
 	}
 
 
