@@ -98,8 +98,6 @@ public class MainMenu : MonoBehaviour {
 	private bool DBGetStart, DBGetDone; //receive time from DB flags
 	private string[][] DBGetInfo; //string array with data received from DB
 	
-	private static Dictionary<string, int> h; //Switch string reference table
-	
 	public string hashKey; //for DB communication
 	public string dbPostURL; //for DB communication
 	public string dbGetURL; //for DB communication
@@ -1593,11 +1591,8 @@ public class MainMenu : MonoBehaviour {
 	private void PrintString(int line,bool isButton) { //also changes the font if we are hoovering arrows	
 		menuTxts[line].text = sb;
 		
-		char[] charr;
-		charr = sb.ToCharArray();
-		
 		for (int i = 0; i < sb.Length; i++){
-			if (charr[i] == '#'){
+			if (sb[i] == '#'){
 				if (menuTxts[line].renderer.material.name == "font1Menu (Instance)"){
 					menuTxts[line].renderer.material = font1Semitrans;
 				}
@@ -1670,12 +1665,12 @@ public class MainMenu : MonoBehaviour {
 				messageIndex = 66;
 				break;
 			default : //error, no message on this screen
-				messageIndex = (-1);
+				messageIndex = -1;
 				break;
 			
 		}
 		
-		if (messageIndex == (-1)){ //no message on this screen
+		if (messageIndex == -1){ //no message on this screen
 			scrollingTxt.text = "";
 			startCharScrlTxt = 0;
 			timeCountScrlTxt = 0.0f;
@@ -1830,8 +1825,8 @@ public class MainMenu : MonoBehaviour {
 		
 		PlayerPrefs.SetInt("Header",1); //1 is just something to check is not empty
 		
-		challengeProgression[0][1] = (-1);
-		PlayerPrefs.SetInt("challengeProgression[0][1]",(-1));//-1 is special value, first Kart limits Track selection
+		challengeProgression[0][1] = -1;
+		PlayerPrefs.SetInt("challengeProgression[0][1]",-1);//-1 is special value, first Kart limits Track selection
 		
 		challengeProgression[0][0] = 0;
 		PlayerPrefs.SetInt("challengeProgression[0][0]",0);//0 is the starting value
@@ -1913,7 +1908,7 @@ public class MainMenu : MonoBehaviour {
 	/*DB communication*/
 	IEnumerator DBPostScore(string postURL, string fname, string lname, string userid, string time, int track, int carClass){
 		
-		string hash = Md5Sum(userid.ToString() + time.ToString() + track.ToString() + carClass.ToString() + hashKey);
+		string hash = Md5Sum(userid + time + track.ToString() + carClass.ToString() + hashKey);
 		
 		string post_url = postURL + 
 			"?fname=" + WWW.EscapeURL(fname) + 
