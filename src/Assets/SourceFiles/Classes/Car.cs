@@ -161,14 +161,14 @@ public class Car : MonoBehaviour
 		vibrate = false;
 		transform.position = new Vector3(carX, 0, carZ);
 
-		upCol[0] = (int)(carX + (8) * GameMath.cos(angle) / 1000);
-		upCol[1] = (int)(carZ + (8) * GameMath.sin(angle) / 1000);
-		downCol[0] = (int)(carX + (-8) * GameMath.cos(angle) / 1000);
-		downCol[1] = (int)(carZ + (-8) * GameMath.sin(angle) / 1000);
-		leftCol[0] = (int)(carX + (6) * GameMath.cos(angle + 90) / 1000);
-		leftCol[1] = (int)(carZ + (6) * GameMath.sin(angle + 90) / 1000);
-		rightCol[0] = (int)(carX + (6) * GameMath.cos(angle - 90) / 1000);
-		rightCol[1] = (int)(carZ + (6) * GameMath.sin(angle - 90) / 1000);
+		upCol[0] = (int)(carX + 8 * GameMath.cos(angle) / 1000);
+		upCol[1] = (int)(carZ + 8 * GameMath.sin(angle) / 1000);
+		downCol[0] = (int)(carX - 8 * GameMath.cos(angle) / 1000);
+		downCol[1] = (int)(carZ - 8 * GameMath.sin(angle) / 1000);
+		leftCol[0] = (int)(carX + 6 * GameMath.cos(angle + 90) / 1000);
+		leftCol[1] = (int)(carZ + 6 * GameMath.sin(angle + 90) / 1000);
+		rightCol[0] = (int)(carX + 6 * GameMath.cos(angle - 90) / 1000);
+		rightCol[1] = (int)(carZ + 6 * GameMath.sin(angle - 90) / 1000);
 		
 		if(!cpuControl && assistedSteer)
 		{
@@ -299,11 +299,11 @@ public class Car : MonoBehaviour
 		
 		// Surface Speed
 		if(surface == 1 && speed > maxSpdOnGrass) {
-			subSpeed -= (2) * brakeSpeed * Time.deltaTime * Race.DELTA_T_MULTIPLIER;
+			subSpeed -= 2 * brakeSpeed * Time.deltaTime * Race.DELTA_T_MULTIPLIER;
 			overtk = 0;
 		}
 		if(surface == 2 && speed > maxSpdOnSand) {
-			subSpeed -= (3) * brakeSpeed * Time.deltaTime * Race.DELTA_T_MULTIPLIER;
+			subSpeed -= 3 * brakeSpeed * Time.deltaTime * Race.DELTA_T_MULTIPLIER;
 			overtk = 0;
 		}
 		
@@ -322,7 +322,7 @@ public class Car : MonoBehaviour
 		}
 		
 		if(rightCol[2] == 2 || leftCol[2] == 2) {
-			if(speed >= (3)) {
+			if(speed >= 3) {
 				subSpeed -= 10 * Time.deltaTime * Race.DELTA_T_MULTIPLIER; // so it doesn't stuck or push
 			}
 			if(rightCol[2] == 2) {
@@ -492,7 +492,7 @@ public class Car : MonoBehaviour
 		tireForwardAngle += (speed * 2)* Time.deltaTime * Race.DELTA_T_MULTIPLIER;	//adjust turn
 
 		if(tireForwardAngle > 360) {
-			tireForwardAngle -= (360);
+			tireForwardAngle -= 360;
 		}
 
 		for(int i = 0; i < tires.Length; i++) {
@@ -903,7 +903,7 @@ public class Car : MonoBehaviour
 			if(tmpLeft == 0 || (tmpLeft > 2 && tmpLeft < 6)) {
 				overtk = 4; // try to get around
 				if(tmpRight == 0 || (tmpRight > 2 && tmpRight < 6)) {
-					if(UnityEngine.Random.Range(0, 400000000) % 10 < (5)) {
+					if(UnityEngine.Random.Range(0, 400000000) % 10 < 5) {
 						overtkSteer = 1;
 					} else {
 						overtkSteer = 2;
@@ -951,7 +951,7 @@ public class Car : MonoBehaviour
 
 	public void GetGaragePositions(int carId)
 	{
-		carX = (float) UnityEngine.Random.Range(garageMinX, garageMaxX);
+		carX = UnityEngine.Random.Range(garageMinX, garageMaxX);
 		carZ = garageZStart + (garageZCarInterval * carId);
 	}
 	
@@ -990,7 +990,7 @@ public class Car : MonoBehaviour
 
 		if(tireForwardAngle > 360) 
 		{
-			tireForwardAngle -= (360);
+			tireForwardAngle -= 360;
 		}
 
 		for(int i = 0; i < tires.Length; i++) 
@@ -1027,9 +1027,9 @@ public class Car : MonoBehaviour
 		transform.position = new Vector3(carX, 0, carZ);
 		
 		transform.eulerAngles = new Vector3(0, -angle, 0);
-		tireForwardAngle += (speed) * Time.deltaTime * Race.DELTA_T_MULTIPLIER;	//adjust turn
+		tireForwardAngle += speed * Time.deltaTime * Race.DELTA_T_MULTIPLIER;	//adjust turn
 		if(tireForwardAngle > 360) {
-			tireForwardAngle -= (360);
+			tireForwardAngle -= 360;
 		}
 
 		for(int i = 0; i < tires.Length; i++) {
@@ -1041,8 +1041,8 @@ public class Car : MonoBehaviour
 	
 	public void setPosition(int x, int z) 
 	{
-		carX = (float) x;
-		carZ = (float) z;
+		carX = x;
+		carZ = z;
 		transform.position = new Vector3(x, 0, z);
 	}
 	
