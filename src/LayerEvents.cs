@@ -7,7 +7,7 @@ public class LayerEvents : MonoBehaviour
     public static int[][] MapToIntArray(string mapText, int columns, int rows, int layer)
     {
 
-        int[] charArray = new int[columns * rows];
+        int[] cellArray = new int[columns * rows];
 
         //create int array from text
         int[][] level = new int[columns][];
@@ -37,7 +37,7 @@ public class LayerEvents : MonoBehaviour
             {
                 if (charMapArray[textCounter] == ',' && buffer != null)
                 {
-                    charArray[gridCounter] = System.Convert.ToInt32(buffer);
+                    cellArray[gridCounter] = System.Convert.ToInt32(buffer);
                     gridCounter++;
                     buffer = null;
                 }
@@ -49,11 +49,11 @@ public class LayerEvents : MonoBehaviour
             }
 
             //transfer array to 2D map array
-            for (int i = 0; i < charArray.Length; i++)
+            for (int i = 0; i < cellArray.Length; i++)
             {
                 int x = i % columns;
                 int y = (i - x) / columns;
-                level[x][y] = charArray[i];
+                level[x][y] = cellArray[i];
             }
 
             return level;
