@@ -1,9 +1,9 @@
 // Touch controls: the on-screen buttons of the three controller types, the analog stick, and the pause buttons.
 using UnityEngine;
 using Xunit;
-using static RaceJobs;
+using static RaceTests;
 
-public class TouchJobs
+public class TouchTests
 {
 	static Race Race => GameObject.Find("Race").GetComponent<Race>();
 

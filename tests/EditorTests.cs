@@ -2,9 +2,9 @@
 using System.IO;
 using UnityEngine;
 using Xunit;
-using static RaceJobs;
+using static RaceTests;
 
-public class EditorJobs
+public class EditorTests
 {
 	static Map Map => GameObject.Find("Map").GetComponent<Map>();
 

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class MenuJobs
+public class MenuTests
 {
 	static AudioSource Sound(int index) => GameObject.Find("Main Menu").GetComponent<MainMenu>().menuSounds[index];
 

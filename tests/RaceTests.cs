@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class RaceJobs
+public class RaceTests
 {
 	internal static Car Player => GameObject.Find("Kart").GetComponent<Car>();
 	static Car[] Opponents => Engine.sceneObjects.Where(o => o.name == "OpCar").Select(o => o.GetComponent<Car>()).Where(c => c.isRacing).ToArray();

@@ -8,12 +8,12 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-public class LeaderboardJobs : IDisposable
+public class LeaderboardTests : IDisposable
 {
 	LeaderboardServer server;
 	readonly string url;
 
-	public LeaderboardJobs()
+	public LeaderboardTests()
 	{
 		var probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
