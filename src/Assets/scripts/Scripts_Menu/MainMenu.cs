@@ -1541,13 +1541,13 @@ public class MainMenu : MonoBehaviour {
 				}
 				
 				PrintString(i+1,isButton);//all menu options + header
-				
-				if(menuScreen != 14){//PRINT READ ME TO THE PLAYER SCROLLING MESSAGE	
-					ScrollText(true); //on all screens except 14 (About) scroll an erase old message
-				}else{
-					ScrollText(false); //about screen the previous text is needed to shows somewhere else
-				}			
 			}	
+			
+			if(menuScreen != 14){//PRINT READ ME TO THE PLAYER SCROLLING MESSAGE	
+				ScrollText(true); //on all screens except 14 (About) scroll an erase old message
+			}else{
+				ScrollText(false); //about screen the previous text is needed to shows somewhere else
+			}			
 			
 		}		
 		
