@@ -46,7 +46,7 @@ public static class GameHost
 				default: return "unknown command: " + line + "\n";
 			}
 		}
-		catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+		catch (Exception e) when (e is FormatException || e is OverflowException || e is IndexOutOfRangeException || e is ArgumentException)
 		{
 			return "cannot do \"" + line + "\": " + e.Message + "\n";
 		}
