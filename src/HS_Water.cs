@@ -35,7 +35,7 @@ public class HS_Water : MonoBehaviour {
             nextPos = new Vector3(transform.position.x, upperLimit, transform.position.z);
         }
 
-        transform.position = Vector3.Slerp(transform.position, nextPos, Time.deltaTime * waveSpeed);
+        transform.position = Vector3.Lerp(transform.position, nextPos, Time.deltaTime * waveSpeed);
 
         renderer.material.mainTextureOffset = new Vector2(renderer.material.mainTextureOffset.x - hTilingSpeed * Time.deltaTime, renderer.material.mainTextureOffset.y + vTilingSpeed * Time.deltaTime);
     }

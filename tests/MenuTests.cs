@@ -1,5 +1,6 @@
 // The start: loading screen, logos, the main menu and its screens, options, exit and the menu's effects.
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -31,6 +32,13 @@ public class MenuTests
 		Assert.StartsWith("[Race, frame", screen);
 		Assert.Contains("Title: MAIN MENU\nMenuText1: Single Player\nMenuText2: #Local MultiPlayer#\nMenuText3: Online Leaderboards\n"
 			+ "MenuText4: Options\nMenuText5: About\nMenuText6: Exit\n", screen);
+
+		TextMesh scrolling = GameObject.Find("ScrollingText").GetComponent<TextMesh>();
+		string shown = scrolling.text;
+		Play.Run("wait 20");
+		// a character every spdScrlTxt tenths of a second, however many options the screen shows
+		Assert.InRange(Enumerable.Range(0, shown.Length + 1).First(k => scrolling.text.StartsWith(shown.Substring(k))), 3, 4);
+		Assert.StartsWith("cannot do", Play.Run("wait 99999999999"));
 	}
 
 	[Fact]
@@ -137,7 +145,10 @@ public class MenuTests
 		Assert.True(menuStart.GetColor("_TintColor").a < 1);
 		Assert.Equal(3100, GameObject.Find("Trees").renderer.material.renderQueue);
 
-		Transform water = GameObject.Find("Water").transform;
+		Transform water = new GameObject("Water away from the origin").transform;
+		water.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+		water.position = new Vector3(300, 0, -200);
+		water.gameObject.AddComponent<HS_Water>();
 		float lowest = 0, highest = -100;
 		for (int i = 0; i < 400; i++)
 		{
@@ -147,5 +158,7 @@ public class MenuTests
 		}
 		Assert.InRange(lowest, HS_Water.lowerLimit, HS_Water.lowerLimit + 1);
 		Assert.InRange(highest, HS_Water.upperLimit - 1, HS_Water.upperLimit);
+		Assert.Equal(300, water.position.x);
+		Assert.Equal(-200, water.position.z);
 	}
 }

@@ -27,6 +27,8 @@ namespace UnityEngine
 		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
 
+		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
+
 		// Spherical interpolation of direction, linear of length, as Unity does.
 		public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
 		{
