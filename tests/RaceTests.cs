@@ -1,6 +1,7 @@
 // Races from Start! in the menu to the result and back: custom race, driving, time trial, challenge, pause.
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -40,6 +41,18 @@ public class RaceTests
 
 	internal static void Started() => Until(() => MainMenu.transitionState == TransitionAnimState.readyToRace && !Player.onGrid);
 
+	// Each tire stands upright on the kart, turned about its axle by the kart's forward angle alone.
+	static void TiresTurnedByTheForwardAngle()
+	{
+		float forward = (float)typeof(Car).GetField("tireForwardAngle", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Player);
+		Quaternion expected = Quaternion.Euler(90, Player.transform.eulerAngles.y, Player.transform.eulerAngles.z) * Quaternion.Euler(Vector3.down * forward * Car.tireSpeed);
+		foreach (Transform tire in Player.tires)
+		{
+			Quaternion q = tire.rotation;
+			Assert.Equal(1, Math.Abs(q.x * expected.x + q.y * expected.y + q.z * expected.z + q.w * expected.w), 3);
+		}
+	}
+
 	[Fact]
 	public void CustomRaceFromGarageToResultAndAgain()
 	{
@@ -54,7 +67,14 @@ public class RaceTests
 		Until(() => MainMenu.transitionState == TransitionAnimState.doorOpened);
 		float inGarage = Player.carZ;
 		Play.Run("wait 10");
-		Assert.True(Player.carZ < inGarage - 20 && Player.getAngle() == 270);
+		float z = Player.carZ;
+		Play.Run("wait 1");
+		Assert.True(Player.carZ < inGarage && Player.getSpeed() > 0 && Player.getAngle() == 270);
+		Assert.Equal(z - Player.getSpeed() * Time.deltaTime * Race.DELTA_T_MULTIPLIER, Player.carZ, 0.001f);
+		TiresTurnedByTheForwardAngle();
+		Until(() => MainMenu.transitionState == TransitionAnimState.gridAnimation);
+		Play.Run("wait 3");
+		TiresTurnedByTheForwardAngle();
 		Until(() => MainMenu.transitionState == TransitionAnimState.readyToRace);
 		Assert.Equal(26 * 32 + 16.5f, Player.carX);
 		Assert.Equal(-52 * 32 - 16, Player.carZ);

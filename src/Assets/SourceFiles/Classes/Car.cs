@@ -976,9 +976,9 @@ public class Car : MonoBehaviour
             speed = maxSpeed;
         }
 
-		carZ -= speed;
+		carZ -= speed * Time.deltaTime * Race.DELTA_T_MULTIPLIER;
 
-        setPosition((int)carX, (int)carZ);
+        transform.position = new Vector3(carX, 0, carZ);
 
 		transform.eulerAngles = new Vector3(0, -angle, 0);
 		if(carZ < plCarZExitGarage && !cpuControl)
@@ -995,6 +995,7 @@ public class Car : MonoBehaviour
 
 		for(int i = 0; i < tires.Length; i++) 
 		{
+			tires[i].transform.eulerAngles= new Vector3(90, transform.eulerAngles.y, transform.eulerAngles.z);
 			tires[i].Rotate(Vector3.down * tireForwardAngle * tireSpeed);
 		}
 
@@ -1033,6 +1034,7 @@ public class Car : MonoBehaviour
 		}
 
 		for(int i = 0; i < tires.Length; i++) {
+			tires[i].transform.eulerAngles= new Vector3(90, transform.eulerAngles.y, transform.eulerAngles.z);
 			tires[i].Rotate(Vector3.down * tireForwardAngle * tireSpeed);
 		}
 
