@@ -76,6 +76,7 @@ public class EditorTests
 		Assert.Contains("Map: SHOW INVISIBLE", Play.Run("press I"));
 		Assert.Contains("EditorTileText: Tile: 1", Play.Run("rclick"));
 		Assert.NotEqual(1, collision);
+		Assert.Contains("EditorTileText: Tile: 1", Play.Run("hold A 150", "rclick"));
 	}
 
 	[Fact]

@@ -297,6 +297,9 @@ public class Map : MonoBehaviour {
 	
 	private void PickerTool() {
 		Vector3 worldposition = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0));
+		if ((int)worldposition.x/Race.TILE_SIZE_X < 0 || (int)-worldposition.z/Race.TILE_SIZE_Y < 0 || (int)worldposition.x/Race.TILE_SIZE_X >= Race.trackSize || (int)-worldposition.z/Race.TILE_SIZE_Y >= Race.trackSize) {
+			return; //outside the track
+		}
 		
 		if (!showInvisible) {
 			selectedTile = track[(int)worldposition.x/Race.TILE_SIZE_X][(int)-worldposition.z/Race.TILE_SIZE_Y];
