@@ -106,7 +106,6 @@ public class LayerEvents : MonoBehaviour
 
         switch (cell)
         {
-            case 58:
             case 59:
             case 60:
             case 61:

@@ -67,7 +67,7 @@ public class RaceRules
 	[Fact]
 	public void CellTypesOfWallCheckpointsFinishAndDiagonal()
 	{
-		int[][] map = { new[] { 79, 98 }, new[] { 100, 96 }, new[] { 55, 48 } };
+		int[][] map = { new[] { 79, 98 }, new[] { 100, 96 }, new[] { 55, 48 }, new[] { 58 } };
 		Assert.Equal(2, LayerEvents.getCellTypeFromPosition(map, 5, -5, 32, 32));
 		Assert.Equal(3, LayerEvents.getCellTypeFromPosition(map, 5, -40, 32, 32));
 		Assert.Equal(4, LayerEvents.getCellTypeFromPosition(map, 40, -5, 32, 32));
@@ -76,6 +76,9 @@ public class RaceRules
 		// 55: grass above the diagonal from bottom-left to top-right of the tile, road below it
 		Assert.Equal(1, LayerEvents.getCellTypeFromPosition(map, 66, -2, 32, 32));
 		Assert.Equal(0, LayerEvents.getCellTypeFromPosition(map, 94, -30, 32, 32));
+		// 58: the other way round, road above the diagonal, grass below it
+		Assert.Equal(0, LayerEvents.getCellTypeFromPosition(map, 98, -2, 32, 32));
+		Assert.Equal(1, LayerEvents.getCellTypeFromPosition(map, 126, -30, 32, 32));
 	}
 
 	[Fact]
