@@ -1244,7 +1244,7 @@ public class Race : MonoBehaviour {
 					//reset lap,pos
 
 					if (mode == 3) {
-						for (var j = 0; j < 2; j++) {
+						for (var j = 0; j <= 2; j++) {
 							bestTime[j] = 0;
 						}
 					}
