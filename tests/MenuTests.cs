@@ -145,10 +145,11 @@ public class MenuTests
 		Assert.True(menuStart.GetColor("_TintColor").a < 1);
 		Assert.Equal(3100, GameObject.Find("Trees").renderer.material.renderQueue);
 
-		Transform water = new GameObject("Water away from the origin").transform;
-		water.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material();
-		water.position = new Vector3(300, 0, -200);
-		water.gameObject.AddComponent<HS_Water>();
+		Transform water = GameObject.Find("Water").transform;
+		Transform away = new GameObject("Water away from the origin").transform;
+		away.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+		away.position = new Vector3(300, 0, -200);
+		away.gameObject.AddComponent<HS_Water>();
 		float lowest = 0, highest = -100;
 		for (int i = 0; i < 400; i++)
 		{
@@ -158,7 +159,8 @@ public class MenuTests
 		}
 		Assert.InRange(lowest, HS_Water.lowerLimit, HS_Water.lowerLimit + 1);
 		Assert.InRange(highest, HS_Water.upperLimit - 1, HS_Water.upperLimit);
-		Assert.Equal(300, water.position.x);
-		Assert.Equal(-200, water.position.z);
+		Assert.Equal(300, away.position.x);
+		Assert.Equal(-200, away.position.z);
+		Assert.InRange(away.position.y, HS_Water.lowerLimit, HS_Water.upperLimit);
 	}
 }
